@@ -92,6 +92,10 @@ namespace pelbeTo
 							ConvertImage (file.Path, output, parameters);
 						} else {
 							output += parameters.videoFormat == HEICVideoOutputFormat.MOV ? ".mov" : ".mp4";
+							if (files.Exists (f => string.Equals (System.IO.Path.GetFullPath (f.Path), System.IO.Path.GetFullPath (output), StringComparison.OrdinalIgnoreCase))) {
+								post (() => failed ("Could not convert " + name + ": it would replace a file to convert"));
+								return;
+							}
 							ConvertVideo (file.Path, output, parameters);
 						}
 					} catch (Exception e) {

@@ -258,7 +258,7 @@ namespace pelbeTo
 				foreach (var path in paths) {
 
 					if (Directory.Exists(path)) {
-						foreach (var file in Directory.GetFiles(path, "*", SearchOption.AllDirectories)) {
+						foreach (var file in GetReadableFiles(path, ref error)) {
 							try {
 								if (HEICFile.IsCompatibleExtension(System.IO.Path.GetExtension(file))) {
 									var f = new HEICFile(file);
@@ -299,6 +299,21 @@ namespace pelbeTo
 					}
 				});
 			}).Start();
+		}
+
+		// The files of a folder and its subfolders; a folder that can't be read is left out and sets error
+		private static List<string> GetReadableFiles (string path, ref bool error)
+		{
+			var files = new List<string> ();
+			try {
+				files.AddRange (Directory.GetFiles (path));
+				foreach (var directory in Directory.GetDirectories (path)) {
+					files.AddRange (GetReadableFiles (directory, ref error));
+				}
+			} catch {
+				error = true;
+			}
+			return files;
 		}
 		#endregion
 

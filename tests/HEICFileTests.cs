@@ -53,6 +53,13 @@ namespace pelbeTo.Tests
 			Assert.Equal ("completed", await Convert (target, parameters, false, "video.mov"));
 			var probe = Process.Start (new ProcessStartInfo ("ffprobe", "-v error -show_entries stream=codec_name,width,height -of csv=p=0 " + Path.Combine (target, "video.mp4")) { RedirectStandardOutput = true });
 			Assert.Equal ("h264,32,24\naac", probe.StandardOutput.ReadToEnd ().Trim ());
+
+			// Into its own folder and container, named another way, the video is refused and kept
+			var copy = Path.Combine (target, "video.mov");
+			File.Copy (Sample ("video.mov"), copy);
+			parameters.videoFormat = (HEICFile.HEICVideoOutputFormat)(1 - 1);
+			Assert.StartsWith ("failed", await Convert (Path.Combine (target, "."), parameters, false, copy));
+			Assert.Equal (HEICType.Video, new HEICFile (copy).Type);
 		}
 		#endregion
 
