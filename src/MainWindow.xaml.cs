@@ -32,8 +32,8 @@ namespace pelbeTo
 				try {
 					var currentAssembly = System.Reflection.Assembly.GetExecutingAssembly ();
 					if (currentAssembly != null) {
-						var currentDirectory = currentAssembly.Location;
-						if (currentDirectory != null && currentDirectory.Length > 0 && File.Exists (System.IO.Path.Combine (System.IO.Path.GetDirectoryName (currentDirectory), "cydaTra.exe"))) {
+						var currentLocation = currentAssembly.Location;
+						if (currentLocation != null && currentLocation.Length > 0 && File.Exists (System.IO.Path.Combine (System.IO.Path.GetDirectoryName (currentLocation), "cydaTra.exe"))) {
 							BannerVisibility = Visibility.Collapsed;
 						}
 					}
