@@ -186,7 +186,7 @@ namespace pelbeTo
                 
 				String outputFormatString;
 				DateTime prev;
-				if (ImageFormat == 1) {
+				if (ImageFormat == (int)HEICFile.HEICImageOutputFormat.PNG) {
 					outputFormatString = "PNG";
 				} else {
 					outputFormatString = "JPEG";
