@@ -57,7 +57,7 @@ namespace pelbeTo.Tests
 			// Into its own folder and container, named another way, the video is refused and kept
 			var copy = Path.Combine (target, "video.mov");
 			File.Copy (Sample ("video.mov"), copy);
-			parameters.videoFormat = (HEICFile.HEICVideoOutputFormat)(1 - 1);
+			parameters.videoFormat = HEICFile.HEICVideoOutputFormat.MOV;
 			Assert.StartsWith ("failed", await Convert (Path.Combine (target, "."), parameters, false, copy));
 			Assert.Equal (HEICType.Video, new HEICFile (copy).Type);
 		}
